@@ -208,6 +208,7 @@ public class Host : SynchronizationContext, IPlatformServices, IIsolatedStorageF
     }
 
     string InFolder(string path) => Path.Combine(folder, path);
+    string PropertiesFile => InFolder("properties.xml");
     public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(InFolder(path)));
     public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(InFolder(path)));
     public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(InFolder(path)));
@@ -219,17 +220,17 @@ public class Host : SynchronizationContext, IPlatformServices, IIsolatedStorageF
 
     public Task<IDictionary<string, object>> DeserializePropertiesAsync()
     {
-        if (!File.Exists(InFolder("properties.xml")))
+        if (!File.Exists(PropertiesFile))
         {
             return Task.FromResult<IDictionary<string, object>>(new Dictionary<string, object>());
         }
-        using var file = File.OpenRead(InFolder("properties.xml"));
+        using var file = File.OpenRead(PropertiesFile);
         return Task.FromResult((IDictionary<string, object>)Serializer.ReadObject(file)!);
     }
 
     public Task SerializePropertiesAsync(IDictionary<string, object> properties)
     {
-        using var file = File.Create(InFolder("properties.xml"));
+        using var file = File.Create(PropertiesFile);
         Serializer.WriteObject(file, new Dictionary<string, object>(properties));
         return Task.CompletedTask;
     }
