@@ -138,7 +138,7 @@ namespace EasyWeather
 
         }
 
-        async void Handle_Clicked(object sender, EventArgs e)
+        async void SettingsClicked(object sender, EventArgs e)
         {
             await Navigation.PushAsync(new SettingsPage(),true);
         }
