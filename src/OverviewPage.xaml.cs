@@ -91,7 +91,7 @@ namespace EasyWeather
             }
         }
 
-        private async void GetWeather(int c,bool cityEdited)
+        private async void GetWeather(int cityId,bool cityEdited)
         {
             var data = (Application.Current.Properties.ContainsKey(App.WEATHERDATA)) ? (string)Application.Current.Properties[App.WEATHERDATA] : "";
             // Without cached data the age is taken as now, so only the empty check decides.
@@ -104,7 +104,7 @@ namespace EasyWeather
             {
                 Indi.IsRunning = true;
                 Indi.IsVisible = true;
-                WeatherResult = await OpenWeatherMap.GetCurrentWeatherForCity(c);
+                WeatherResult = await OpenWeatherMap.GetCurrentWeatherForCity(cityId);
                 Indi.IsRunning = false;
                 Indi.IsVisible = false;
             }
@@ -115,7 +115,7 @@ namespace EasyWeather
 
         }
 
-        private async void GetForecast(int c, bool cityEdited)
+        private async void GetForecast(int cityId, bool cityEdited)
         {
             var data = (Application.Current.Properties.ContainsKey(App.FORECASTDATA)) ? (string)Application.Current.Properties[App.FORECASTDATA] : "";
             // Same rule as the weather cache, using App.FORECASTDATE for the forecast data.
@@ -125,7 +125,7 @@ namespace EasyWeather
             {
                 Indi.IsRunning = true;
 				Indi.IsVisible = true;
-                var res = await OpenWeatherMap.GetForecastForCity(c);
+                var res = await OpenWeatherMap.GetForecastForCity(cityId);
                 ForecastResult = GroupResultsToList(res); 
                 Indi.IsRunning = false;
                 Indi.IsVisible = false;
